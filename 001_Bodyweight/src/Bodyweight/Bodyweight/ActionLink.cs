@@ -1,0 +1,14 @@
+using System;
+
+namespace Bodyweight
+{
+	public class ActionLink
+	{
+		public string Name { get; set; }
+		public Action WhenSelected { get; set; }
+
+        public ActionLink()
+		{
+		}
+	}
+}
