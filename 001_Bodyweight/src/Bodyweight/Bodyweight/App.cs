@@ -38,7 +38,7 @@ namespace Bodyweight
                 {
                     if (t.Exception != null)
                     {
-                        if (t.Exception.InnerExceptions.Any(x => x.Message.Contains("invalid session")))
+                        if (t.Exception.InnerExceptions.Any(x => x.Message.ToLower().Contains("invalid session")))
                         {
                             userStorage.LogOut();
                             Device.BeginInvokeOnMainThread(() =>

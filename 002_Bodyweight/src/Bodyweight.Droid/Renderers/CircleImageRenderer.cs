@@ -9,6 +9,8 @@ using Android.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer (typeof(Bodyweight.CircleImage), typeof(Bodyweight.Droid.CircleImageRenderer))]
+
 namespace Bodyweight.Droid
 {
     public class CircleImageRenderer : CachedWebImageRenderer

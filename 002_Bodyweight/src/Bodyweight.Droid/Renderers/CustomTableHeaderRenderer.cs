@@ -3,6 +3,8 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer (typeof(TableView), typeof(Bodyweight.Droid.CustomTableHeaderRenderer))]
+
 namespace Bodyweight.Droid
 {
     public class CustomTableHeaderRenderer : TableViewRenderer

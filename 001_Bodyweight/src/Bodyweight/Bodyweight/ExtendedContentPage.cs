@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace Bodyweight
+{
+	public class ExtendedContentPage : ContentPage
+	{
+	}
+}

@@ -1,0 +1,8 @@
+using Xamarin.Forms.Platform.Android;
+
+namespace Bodyweight.Droid
+{
+    public class CachedWebImageRenderer : ImageRenderer
+    {
+    }
+}

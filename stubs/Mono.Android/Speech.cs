@@ -1,0 +1,38 @@
+// Stands in for Xamarin.Android's Mono.Android.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+
+namespace Android.Speech.Tts
+{
+    public enum OperationResult { Success = 0, Error = -1 }
+    public enum QueueMode { Flush = 0, Add = 1 }
+    public enum LanguageAvailableResult { Available = 0 }
+
+    public class TextToSpeech : Java.Lang.Object
+    {
+        public interface IOnInitListener
+        {
+            void OnInit(OperationResult status);
+        }
+
+        public static readonly List<string> Spoken = new List<string>();
+
+        public TextToSpeech(Context context, IOnInitListener listener)
+        {
+            // The engine binds in the background, then tells the listener.
+            var main = System.Threading.SynchronizationContext.Current;
+            if (main == null) listener?.OnInit(OperationResult.Success);
+            else main.Post(s => listener?.OnInit(OperationResult.Success), null);
+        }
+
+        public LanguageAvailableResult SetLanguage(Java.Util.Locale locale) => LanguageAvailableResult.Available;
+
+        public OperationResult Speak(string text, QueueMode queueMode, IDictionary<string, string> @params)
+        {
+            lock (Spoken) Spoken.Add(text);
+            Console.WriteLine("speech: " + text);
+            return OperationResult.Success;
+        }
+    }
+}
