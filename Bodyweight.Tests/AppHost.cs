@@ -47,17 +47,24 @@ namespace Bodyweight.Tests
 			seeder = SignUp ().Result.Username;
 			var header = File ("header.jpg").Result;
 			HeaderImageUrl = header.Url.ToString ();
-			var config = "{\"params\":{\"MainHeaderImage\":{\"__type\":\"File\",\"name\":\"" + header.Name + "\",\"url\":\"" + HeaderImageUrl + "\"}}}";
-			var request = new HttpRequestMessage (HttpMethod.Put, ServerUrl + "config") { Content = new StringContent (config, Encoding.UTF8, "application/json") };
+			Master (HttpMethod.Put, "config", "{\"params\":{\"MainHeaderImage\":{\"__type\":\"File\",\"name\":\"" + header.Name + "\",\"url\":\"" + HeaderImageUrl + "\"}}}").Wait ();
+		}
+
+		// What the server's owner does with the master key.
+		public static async Task Master (HttpMethod method, string path, string json)
+		{
+			var request = new HttpRequestMessage (method, ServerUrl + path) { Content = new StringContent (json, Encoding.UTF8, "application/json") };
 			request.Headers.Add ("X-Parse-Application-Id", "YOUR_PARSE_APPLICATION_ID");
 			request.Headers.Add ("X-Parse-Master-Key", Environment.GetEnvironmentVariable ("PARSE_MASTER_KEY") ?? "bodyweight-master-key");
-			new HttpClient ().SendAsync (request).Result.EnsureSuccessStatusCode ();
+			(await new HttpClient ().SendAsync (request)).EnsureSuccessStatusCode ();
 		}
 
 		public MainActivity Activity { get; private set; }
 
-		public static Network Network {
-			get { return (Network)AndroidDevice.CurrentDevice.Network; }
+		// The host turns the phone's connection on or off.
+		public static Task Online (bool online)
+		{
+			return On (() => { ((Network)AndroidDevice.CurrentDevice.Network).SendStatus (online ? NetworkStatus.ReachableViaWiFiNetwork : NetworkStatus.NotReachable); return true; });
 		}
 
 		// Taps the app's icon: MainActivity is created on the main thread, logged in as user (or logged out), online or not.
@@ -69,10 +76,8 @@ namespace Bodyweight.Tests
 				dialogs.Clear ();
 			}
 			var host = new AppHost { Activity = new MainActivity () };
-			await Device.InvokeOnMainThreadAsync (() => {
-				Network.SendStatus (online ? NetworkStatus.ReachableViaWiFiNetwork : NetworkStatus.NotReachable);
-				host.Activity.SendCreate ();
-			});
+			await Online (online);
+			await On (() => { host.Activity.SendCreate (); return true; });
 			return host;
 		}
 

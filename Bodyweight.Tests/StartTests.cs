@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Net.Http;
 using System.Threading.Tasks;
 using Parse;
 using Xamarin.Forms;
@@ -17,11 +18,81 @@ namespace Bodyweight.Tests
 			await Start ();
 
 			var page = await Shown<AllCategoriesPage> ();
-			var rows = await WaitFor (() => ((ListView)page.Content).IsRefreshing ? null : ((ListView)page.Content).TemplatedItems.OfType<TextCell> ().Select (c => c.Text).ToList (), "the categories");
+			var list = (ListView)page.Content;
+			var rows = await WaitFor (() => list.IsRefreshing ? null : list.TemplatedItems.OfType<TextCell> ().Select (c => c.Text).ToList (), "the categories");
 			Assert.Equal ("My workouts", rows [0]);
 			Assert.Contains (root.Get<string> ("name"), rows);
 			Assert.DoesNotContain (rows, r => r.StartsWith ("Child"));
 			Assert.IsType<RootPage> (Application.Current.MainPage);
+		}
+
+		[Fact]
+		public async Task LoggedInFromAnEarlierRunShowsTheLoadingScreenThenRootPage ()
+		{
+			var user = await SignUp ();
+			await Start (user);
+
+			var first = await On (() => Application.Current.MainPage);
+			Assert.Equal ("Loading...", ((MasterDetailPage)first).Master.Title);
+			await WaitFor (() => Application.Current.MainPage as RootPage, "RootPage");
+			Assert.Equal (user.ObjectId, ParseUser.CurrentUser.ObjectId);
+		}
+
+		[Fact]
+		public async Task RevokedSessionIsLoggedOutThenRootPage ()
+		{
+			var user = await SignUp ();
+			await Master (HttpMethod.Put, "users/" + user.ObjectId, "{\"password\":\"changed\"}");
+			await Start (user);
+
+			await WaitFor (() => Application.Current.MainPage as RootPage, "RootPage");
+			Assert.Null (ParseUser.CurrentUser);
+		}
+
+		[Fact]
+		public async Task OfflineAtStartShowsNetworkPageThenRootPageOnceBackOnline ()
+		{
+			await Start (online: false);
+			await Shown<NetworkNotAvailablePage> ();
+
+			await Tap ("Try again");
+			await Shown<NetworkNotAvailablePage> ();
+			await Online (true);
+			await Tap ("Try again");
+			await WaitFor (() => Application.Current.MainPage as RootPage, "RootPage");
+		}
+
+		[Fact]
+		public async Task GoingOfflineLaterShowsNetworkPageAndComingBackPutsThePageBack ()
+		{
+			await Start ();
+			var root = await WaitFor (() => Application.Current.MainPage as RootPage, "RootPage");
+
+			await Online (false);
+			await Shown<NetworkNotAvailablePage> ();
+			await Online (true);
+			await Tap ("Try again");
+			Assert.Same (root, await On (() => Application.Current.MainPage));
+		}
+
+		[Fact]
+		public async Task SideMenuShowsEachSection ()
+		{
+			await Start ();
+			await Shown<AllCategoriesPage> ();
+
+			await Menu ("Exercises");
+			await Shown<ExercisesPage> ();
+			await Menu ("My Account");
+			await Shown<AccountPage> ();
+			await Menu ("Extra Material");
+			await Shown<ExtraMaterialPage> ();
+			await Menu ("About");
+			await Shown<AboutPage> ();
+			await Menu ("Workouts");
+			await Shown<AllCategoriesPage> ();
+			await On (() => { ((RootPage)Application.Current.MainPage).NavigateTo (2); return true; });
+			await Shown<AccountPage> ();
 		}
 	}
 }
