@@ -95,6 +95,13 @@ namespace Bodyweight.Tests
 			throw new TimeoutException ("waited for " + what + "; the screen shows " + await On (() => Top ().GetType ().Name) + "; output:\n" + string.Join ("\n", Lines));
 		}
 
+		// Waits for what the server holds.
+		public static async Task Server (Func<Task<bool>> check, string what)
+		{
+			for (var end = DateTime.Now.AddSeconds (30); !await check (); await Task.Delay (200))
+				if (DateTime.Now > end) throw new TimeoutException ("waited for " + what + " on the server");
+		}
+
 		public static List<string> Lines {
 			get { lock (lines) return lines.ToList (); }
 		}
@@ -119,7 +126,7 @@ namespace Bodyweight.Tests
 			return WaitFor (() => Top () as T, typeof(T).Name);
 		}
 
-		static IEnumerable<Element> Descendants (Element element)
+		public static IEnumerable<Element> Descendants (Element element)
 		{
 			var children = element is Page page ? page.ToolbarItems.Concat (element.LogicalChildren) : element.LogicalChildren;
 			return new [] { element }.Concat (children.SelectMany (Descendants));
@@ -229,12 +236,14 @@ namespace Bodyweight.Tests
 			return Save (category);
 		}
 
-		public static Task<ParseObject> Workout (string name, ParseObject category, IEnumerable<ParseObject> exercises, int sets = 1, int seconds = 1, bool premium = false)
+		public static Task<ParseObject> Workout (string name, ParseObject category, IEnumerable<ParseObject> exercises, int sets = 1, int seconds = 1, bool premium = false, ParseUser owner = null)
 		{
-			return Save (new ParseObject ("Workout") {
-				["name"] = name, ["category"] = category, ["exercises"] = exercises.ToList (), ["numberOfSets"] = sets,
-				["workoutInterval"] = seconds, ["restInterval"] = seconds, ["published"] = true, ["premium"] = premium
-			});
+			var workout = new ParseObject ("Workout") {
+				["name"] = name, ["exercises"] = exercises.ToList (), ["numberOfSets"] = sets,
+				["workoutInterval"] = seconds, ["restInterval"] = seconds, ["published"] = owner == null, ["premium"] = premium
+			};
+			workout [owner == null ? "category" : "belongsTo"] = owner ?? category;
+			return Save (workout);
 		}
 	}
 }

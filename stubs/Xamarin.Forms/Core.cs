@@ -355,7 +355,7 @@ namespace Xamarin.Forms
 
 		public static void OpenUri (Uri uri)
 		{
-			Console.WriteLine ("open: " + uri);
+			Console.WriteLine ("open: " + uri.AbsoluteUri);
 		}
 	}
 
