@@ -117,7 +117,7 @@ namespace Bodyweight.Tests
 			await Shown<WorkoutPage> ();
 
 			await On (() => Application.Current.MainPage.Navigation.PushModalAsync (new WorkoutFinishedPage (new Workout (), true)));
-			Assert.Empty ((await All<Button> ()).Where (b => b.Text == "Love it!"));
+			Assert.DoesNotContain (await All<Button> (), b => b.Text == "Love it!");
 		}
 	}
 }
