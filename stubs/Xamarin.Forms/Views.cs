@@ -398,7 +398,7 @@ namespace Xamarin.Forms
 
 		Cell MakeCell (DataTemplate template, object item)
 		{
-			var cell = (Cell)(template ?? new DataTemplate (typeof(TextCell))).CreateContent ();
+			var cell = template == null ? new TextCell { Text = item?.ToString () } : (Cell)template.CreateContent ();
 			cell.Parent = this;
 			cell.BindingContext = item;
 			return cell;

@@ -47,6 +47,7 @@ namespace Bodyweight
 								var storage = Resolver.Resolve<IWorkoutStorage>();
 								var updatedWorkout = await storage.GetAsync(_workout.ObjectId);
 								_workout = updatedWorkout;
+								Title = _workout.Name;
 								OnAppearing();
 
 								NativeController.DismissLoading();
