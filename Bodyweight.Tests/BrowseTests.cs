@@ -45,7 +45,7 @@ namespace Bodyweight.Tests
 		}
 
 		[Fact]
-		public async Task WorkoutPageShowsItsExercisesAndOpensThemAndTheirVideos ()
+		public async Task WorkoutPageShowsItsExercisesOpensThemAndTheirVideosAndShares ()
 		{
 			var leaf = await Category (Unique ("Leaf"), await Category (Unique ("Root")));
 			var exercises = new [] { await Exercise (Unique ("Push")), await Exercise (Unique ("Pull")) };
@@ -60,6 +60,11 @@ namespace Bodyweight.Tests
 			Assert.Equal ("6", labels [labels.IndexOf ("minutes") - 1]);
 			Assert.Equal ("2", labels [labels.IndexOf ("exercises") - 1]);
 			Assert.Equal (exercises.Select (Name), (await All<ImageCell> ()).Select (c => c.Text));
+
+			await Tap ("Share this workout");
+			var chooser = await WaitFor (() => Android.Content.Context.StartedIntents.LastOrDefault (), "the chooser");
+			var share = chooser.GetParcelableExtra ("android.intent.extra.INTENT");
+			Assert.Equal (new [] { "android.intent.action.SEND", Name (workout) + " - http://share-host.example/share/" + workout.ObjectId }, new [] { share.Action, share.GetStringExtra ("android.intent.extra.TEXT") });
 
 			await Tap (Name (exercises [1]));
 			await Shown<ExercisePage> ();
