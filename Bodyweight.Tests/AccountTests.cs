@@ -104,10 +104,10 @@ namespace Bodyweight.Tests
 			await Find<Label> ("2 workouts performed");
 			Assert.Equal (DefaultPicture, (await All<CircleImage> ()).First ().ImageUrl);
 			var rows = await WaitFor (() => ((ListView)Descendants (page).OfType<ListView> ().Single ()).TemplatedItems.OfType<TextCell> ().Select (c => c.Text).ToList (), "the logs");
-			Assert.Equal (new [] { "Recent workouts", workouts [1].Get<string> ("name"), workouts [0].Get<string> ("name") }, rows);
+			Assert.Equal (new [] { "Recent workouts", Name (workouts [1]), Name (workouts [0]) }, rows);
 
-			await Tap (workouts [0].Get<string> ("name"));
-			Assert.Equal (workouts [0].Get<string> ("name"), (await Shown<WorkoutPage> ()).Title);
+			await Tap (Name (workouts [0]));
+			Assert.Equal (Name (workouts [0]), (await Shown<WorkoutPage> ()).Title);
 			await On (() => page.Navigation.PopAsync ());
 			await Tap ("Log out");
 			await Answer ("Log Out", true);

@@ -192,6 +192,11 @@ namespace Bodyweight.Tests
 			(await Dialog<AlertArguments> (a => a.Title == alertTitle)).SetResult (accept);
 		}
 
+		public static string Name (ParseObject obj)
+		{
+			return obj.Get<string> ("name");
+		}
+
 		public static string Unique (string name)
 		{
 			return name + " " + Guid.NewGuid ().ToString ("N").Substring (0, 8);

@@ -10,11 +10,6 @@ namespace Bodyweight.Tests
 {
 	public class BrowseTests
 	{
-		static string Name (ParseObject obj)
-		{
-			return obj.Get<string> ("name");
-		}
-
 		static string Url (ParseObject exercise, string file)
 		{
 			return exercise.Get<ParseFile> (file).Url.ToString ();

@@ -9,11 +9,6 @@ namespace Bodyweight.Tests
 {
 	public class MyWorkoutsTests
 	{
-		static string Name (ParseObject obj)
-		{
-			return obj.Get<string> ("name");
-		}
-
 		static async Task<MyWorkoutsPage> OpenMyWorkouts (ParseUser user)
 		{
 			await Start (user);

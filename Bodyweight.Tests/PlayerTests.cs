@@ -12,11 +12,6 @@ namespace Bodyweight.Tests
 {
 	public class PlayerTests
 	{
-		static string Name (ParseObject obj)
-		{
-			return obj.Get<string> ("name");
-		}
-
 		// Opens a published workout from its category and starts it.
 		static async Task<AppHost> StartWorkout (int sets, params string[] exerciseNames)
 		{
@@ -104,8 +99,7 @@ namespace Bodyweight.Tests
 			var finished = await WaitFor (() => Top () as WorkoutFinishedPage, "the finished page", 40);
 			await Find<Label> ("00:01");
 			await Server (async () => await ParseObject.GetQuery ("WorkoutLog").WhereEqualTo ("user", user).WhereEqualTo ("workout", workout).CountAsync () == 1, "the log");
-			var saved = await ParseObject.GetQuery ("_User").GetAsync (user.ObjectId);
-			Assert.True (saved.Get<bool> ("askedForReview"));
+			await Server (async () => (await ParseObject.GetQuery ("_User").GetAsync (user.ObjectId)).TryGetValue ("askedForReview", out bool asked) && asked, "askedForReview");
 
 			await Tap ("Love it!");
 			await Answer ("Review", true);

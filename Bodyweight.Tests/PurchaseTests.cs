@@ -11,11 +11,6 @@ namespace Bodyweight.Tests
 {
 	public class PurchaseTests
 	{
-		static string Name (ParseObject obj)
-		{
-			return obj.Get<string> ("name");
-		}
-
 		static string ProductId (ParseObject workout)
 		{
 			return "bodyweight_workout_" + workout.ObjectId;

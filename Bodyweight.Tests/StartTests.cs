@@ -21,7 +21,7 @@ namespace Bodyweight.Tests
 			var list = (ListView)page.Content;
 			var rows = await WaitFor (() => list.IsRefreshing ? null : list.TemplatedItems.OfType<TextCell> ().Select (c => c.Text).ToList (), "the categories");
 			Assert.Equal ("My workouts", rows [0]);
-			Assert.Contains (root.Get<string> ("name"), rows);
+			Assert.Contains (Name (root), rows);
 			Assert.DoesNotContain (rows, r => r.StartsWith ("Child"));
 			Assert.IsType<RootPage> (Application.Current.MainPage);
 		}

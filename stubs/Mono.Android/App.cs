@@ -13,7 +13,6 @@ namespace Android.App
         public bool MainLauncher { get; set; }
         public ConfigChanges ConfigurationChanges { get; set; }
         public ScreenOrientation ScreenOrientation { get; set; }
-        public string Label { get; set; }
     }
 
     public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
@@ -21,20 +20,15 @@ namespace Android.App
     public class Activity : Context
     {
         public Window Window { get; } = new Window();
-        public Intent ResultIntent { get; private set; }
-        public int ResultRequestCode { get; private set; }
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
 
         public void StartActivityForResult(Intent intent, int requestCode)
         {
-            ResultIntent = intent;
-            ResultRequestCode = requestCode;
             Console.WriteLine("activity: start for result " + intent?.Action + " " + requestCode);
         }
 
-        public static T Create<T>() where T : Activity, new() => new T();
         public void SendCreate(Bundle bundle = null) => OnCreate(bundle);
         public void SendActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
     }

@@ -16,22 +16,17 @@ namespace Android.Content
         }
     }
 
-    [Flags]
-    public enum ActivityFlags { NewTask = 0x10000000 }
-
     public class Intent : Java.Lang.Object
     {
         public const string ActionSend = "android.intent.action.SEND";
         public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string ExtraText = "android.intent.extra.TEXT";
-        public const string ExtraSubject = "android.intent.extra.SUBJECT";
 
         public Intent() { }
         public Intent(string action) { Action = action; }
 
         public string Action { get; set; }
         public string Type { get; set; }
-        public ActivityFlags Flags { get; set; }
         internal readonly Dictionary<string, string> extras = new Dictionary<string, string>();
         Intent chooserTarget;
 
@@ -39,7 +34,6 @@ namespace Android.Content
         public string GetStringExtra(string name) => extras.TryGetValue(name, out var v) ? v : null;
         public Intent GetParcelableExtra(string name) => name == "android.intent.extra.INTENT" ? chooserTarget : null;
         public Intent SetType(string type) { Type = type; return this; }
-        public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
 
         public static Intent CreateChooser(Intent target, string title) =>
             new Intent(ActionChooser) { chooserTarget = target }.PutExtra("android.intent.extra.TITLE", title);
@@ -49,7 +43,7 @@ namespace Android.Content
 namespace Android.Content.PM
 {
     [Flags]
-    public enum ConfigChanges { KeyboardHidden = 32, Orientation = 128, ScreenSize = 1024 }
+    public enum ConfigChanges { Orientation = 128, ScreenSize = 1024 }
 
     public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
 }

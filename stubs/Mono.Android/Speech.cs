@@ -16,8 +16,6 @@ namespace Android.Speech.Tts
             void OnInit(OperationResult status);
         }
 
-        public static readonly List<string> Spoken = new List<string>();
-
         public TextToSpeech(Context context, IOnInitListener listener)
         {
             // The engine binds in the background, then tells the listener.
@@ -30,7 +28,6 @@ namespace Android.Speech.Tts
 
         public OperationResult Speak(string text, QueueMode queueMode, IDictionary<string, string> @params)
         {
-            lock (Spoken) Spoken.Add(text);
             Console.WriteLine("speech: " + text);
             return OperationResult.Success;
         }

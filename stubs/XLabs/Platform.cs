@@ -93,12 +93,6 @@ namespace XLabs.Platform.Services.Media
 	}
 }
 
-namespace XLabs.Forms
-{
-	public class XFormsApp
-	{
-	}
-}
 
 namespace XLabs.Forms.Controls
 {
