@@ -8,7 +8,6 @@ namespace Bodyweight
 		public ExtraMaterialPage ()
 		{
 			Title = "Extra Material";
-			Icon = "video.png";
 			BackgroundColor = Color.White;
 			Padding = 0.0;
 
