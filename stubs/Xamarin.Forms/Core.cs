@@ -193,6 +193,18 @@ namespace Xamarin.Forms
 			get { return Enumerable.Empty<Element> (); }
 		}
 
+		// Makes child this element's own: its parent, and the one logical child listed by Only.
+		protected T Adopt<T> (T child) where T : Element
+		{
+			if (child != null) child.Parent = this;
+			return child;
+		}
+
+		protected static IEnumerable<Element> Only (Element child)
+		{
+			return child == null ? Enumerable.Empty<Element> () : new [] { child };
+		}
+
 		protected override void OnBindingContextChanged ()
 		{
 			foreach (var child in LogicalChildren) child.BindingContext = BindingContext;

@@ -213,14 +213,11 @@ namespace Xamarin.Forms
 
 		public View Content {
 			get { return content; }
-			set {
-				content = value;
-				if (value != null) value.Parent = this;
-			}
+			set { content = Adopt (value); }
 		}
 
 		public override IEnumerable<Element> LogicalChildren {
-			get { return content == null ? Enumerable.Empty<Element> () : new [] { content }; }
+			get { return Only (content); }
 		}
 	}
 

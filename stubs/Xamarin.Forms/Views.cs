@@ -172,14 +172,11 @@ namespace Xamarin.Forms
 
 		public View Content {
 			get { return content; }
-			set {
-				content = value;
-				if (value != null) value.Parent = this;
-			}
+			set { content = Adopt (value); }
 		}
 
 		public override IEnumerable<Element> LogicalChildren {
-			get { return content == null ? Enumerable.Empty<Element> () : new [] { content }; }
+			get { return Only (content); }
 		}
 	}
 
@@ -336,14 +333,13 @@ namespace Xamarin.Forms
 		public View View {
 			get { return view; }
 			set {
-				view = value;
-				value.Parent = this;
+				view = Adopt (value);
 				value.BindingContext = BindingContext;
 			}
 		}
 
 		public override IEnumerable<Element> LogicalChildren {
-			get { return view == null ? Enumerable.Empty<Element> () : new [] { view }; }
+			get { return Only (view); }
 		}
 	}
 
