@@ -44,6 +44,8 @@ namespace Bodyweight.Tests
 			MessagingCenter.Subscribe<Page, ActionSheetArguments> (lines, Page.ActionSheetSignalName, (p, a) => { lock (lines) dialogs.Add (a); });
 			MessagingCenter.Subscribe<UserDialogs, PromptArguments> (lines, UserDialogs.PromptSignalName, (p, a) => { lock (lines) dialogs.Add (a); });
 			ParseClient.Initialize (new ParseClient.Configuration { ApplicationId = "YOUR_PARSE_APPLICATION_ID", Server = ServerUrl });
+			// The app lists the first hundred categories only (Parse's default limit): a run begins with none left by earlier runs.
+			Master (HttpMethod.Delete, "purge/Category", "{}").Wait ();
 			seeder = SignUp ().Result.Username;
 			var header = File ("header.jpg").Result;
 			HeaderImageUrl = header.Url.ToString ();
