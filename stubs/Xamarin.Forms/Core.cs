@@ -340,11 +340,6 @@ namespace Xamarin.Forms
 			return InvokeOnMainThreadAsync (() => { action (); return true; });
 		}
 
-		public static Task InvokeOnMainThreadAsync (Func<Task> action)
-		{
-			return InvokeOnMainThreadAsync<Task> (action).Unwrap ();
-		}
-
 		public static Task<T> InvokeOnMainThreadAsync<T> (Func<T> func)
 		{
 			var result = new TaskCompletionSource<T> (TaskCreationOptions.RunContinuationsAsynchronously);
@@ -379,8 +374,6 @@ namespace Xamarin.Forms
 
 		public static Application Current { get; set; }
 
-		public event EventHandler<Page> PageAppearing;
-
 		public Application ()
 		{
 			Current = this;
@@ -398,11 +391,6 @@ namespace Xamarin.Forms
 
 		internal Page TopPage {
 			get { return ModalStack.Count > 0 ? ModalStack.Last () : mainPage; }
-		}
-
-		internal void OnPageAppearing (Page page)
-		{
-			PageAppearing?.Invoke (this, page);
 		}
 
 		// Called by the platform when the application is shown.

@@ -107,7 +107,6 @@ namespace Xamarin.Forms
 			appeared = true;
 			OnAppearing ();
 			Appearing?.Invoke (this, EventArgs.Empty);
-			Application.Current?.OnPageAppearing (this);
 			foreach (var child in ShownChildren.ToList ()) child.SendAppearing ();
 		}
 
