@@ -75,7 +75,7 @@ namespace Bodyweight.Tests
 			await Type ("Enter a name for your workout...", name);
 			await Tap ("Save");
 			await Answer ("Choose Exercises", false);
-			foreach (var pick in new [] { "Number of sets", "2", "Workout time", "30 s", "Rest time", "15 s" }) await Tap (pick);
+			foreach (var pick in new [] { "Number of sets", "3", "Number of sets", "2", "Workout time", "30 s", "Rest time", "15 s" }) await Tap (pick);
 			await Tap ("Add exercises...");
 			await Tap (Name (first));
 			await Tap (Name (second));

@@ -54,11 +54,14 @@ namespace Xamarin.InAppBilling
 		public InAppBillingHandler BillingHandler { get; private set; }
 		public event Action OnConnected;
 
+		// Binds the billing service in the background, as the service does: the connection follows on the main loop.
 		public void Connect ()
 		{
-			Connected = true;
-			BillingHandler = new InAppBillingHandler (activity);
-			OnConnected?.Invoke ();
+			SynchronizationContext.Current.Post (s => {
+				Connected = true;
+				BillingHandler = new InAppBillingHandler (activity);
+				OnConnected?.Invoke ();
+			}, null);
 		}
 
 		public void Disconnect ()
@@ -80,7 +83,7 @@ namespace Xamarin.InAppBilling
 		public event Action<int, Purchase, string, string> OnProductPurchased;
 		public event Action<int, string> OnProductPurchasedError;
 
-		public Task<IList<Product>> QueryInventory (IList<string> skuList, string itemType)
+		public Task<IList<Product>> QueryInventoryAsync (IList<string> skuList, string itemType)
 		{
 			IList<Product> products = skuList.Where (Store.Catalogue.ContainsKey).Select (id => new Product { ProductId = id, Price = Store.Catalogue [id] }).ToList ();
 			return Task.FromResult (products);

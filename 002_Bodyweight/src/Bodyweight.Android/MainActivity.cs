@@ -23,7 +23,7 @@ namespace Bodyweight.Droid
             ParseClient.Initialize(new ParseClient.Configuration {
                 ApplicationId = "YOUR_PARSE_APPLICATION_ID",
                 WindowsKey = "YOUR_PARSE_CLIENT_KEY",
-                Server = Environment.GetEnvironmentVariable ("PARSE_SERVER_URL") ?? "https://parse-server.example/parse/"
+                Server = System.Environment.GetEnvironmentVariable ("PARSE_SERVER_URL") ?? "https://parse-server.example/parse/"
             });
             ParseUser.EnableRevocableSessionAsync();
             ParseAnalytics.TrackAppOpenedAsync();

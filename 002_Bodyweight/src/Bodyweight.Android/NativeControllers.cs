@@ -60,14 +60,17 @@ namespace Bodyweight.Droid
 
         static async Task<Product> GetProduct(string productId)
         {
-            var products = await Activity.ServiceConnection.BillingHandler.QueryInventory(new List<string> { ProductPrefix + productId }, ItemType.Product);
+            var products = await Activity.ServiceConnection.BillingHandler.QueryInventoryAsync(new List<string> { ProductPrefix + productId }, ItemType.Product);
             return products.First();
         }
 
         public async Task<KeyValuePair<string, string>> Connect(string productId)
         {
             Activity.ServiceConnection = new InAppBillingServiceConnection(Activity, PublicKey);
+            var connected = new TaskCompletionSource<bool>();
+            Activity.ServiceConnection.OnConnected += () => connected.TrySetResult(true);
             Activity.ServiceConnection.Connect();
+            await connected.Task;
             var product = await GetProduct(productId);
             return new KeyValuePair<string, string>(product.ProductId, product.Price);
         }

@@ -65,8 +65,8 @@ namespace Bodyweight
 		{
 			Tapped += (sender, e) => {
 				var list = new ListView { ItemsSource = Items, SelectedItem = SelectedItem };
-				list.ItemSelected += (s, args) => {
-					SelectedItem = (string)args.SelectedItem;
+				list.ItemTapped += (s, args) => {
+					SelectedItem = (string)args.Item;
 					SelectedItemChanged?.Invoke ();
 				};
 				navigation ().PushAsync (new ContentPage { Title = Text, Content = list });
