@@ -6,7 +6,7 @@ using Xamarin.Forms;
 
 namespace Acr.UserDialogs
 {
-	public enum InputType { Default, Email, Password }
+	public enum InputType { Default, Email }
 
 	public class PromptResult
 	{

@@ -15,7 +15,7 @@ namespace Android.App
         public ScreenOrientation ScreenOrientation { get; set; }
     }
 
-    public enum Result { Canceled = 0, Ok = -1, FirstUser = 1 }
+    public enum Result { Canceled = 0, Ok = -1 }
 
     public class Activity : Context
     {

@@ -23,14 +23,14 @@ namespace Android.Graphics
 
     public class Path : Java.Lang.Object
     {
-        public enum Direction { Cw, Ccw }
+        public enum Direction { Ccw }
 
         public void AddCircle(float x, float y, float radius, Direction dir) { }
     }
 
     public class Paint : Java.Lang.Object
     {
-        public enum Style { Fill, Stroke, FillAndStroke }
+        public enum Style { Stroke }
 
         public bool AntiAlias { get; set; }
         public float StrokeWidth { get; set; }

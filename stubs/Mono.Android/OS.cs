@@ -3,7 +3,7 @@ namespace Android.OS
 {
     public class Bundle : Java.Lang.Object { }
 
-    public enum BuildVersionCodes { JellyBean = 16, JellyBeanMr1 = 17, JellyBeanMr2 = 18, Kitkat = 19, Lollipop = 21 }
+    public enum BuildVersionCodes { JellyBeanMr2 = 18, Lollipop = 21 }
 
     public static class Build
     {

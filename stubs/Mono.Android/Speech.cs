@@ -5,8 +5,8 @@ using Android.Content;
 
 namespace Android.Speech.Tts
 {
-    public enum OperationResult { Success = 0, Error = -1 }
-    public enum QueueMode { Flush = 0, Add = 1 }
+    public enum OperationResult { Success = 0 }
+    public enum QueueMode { Flush = 0 }
     public enum LanguageAvailableResult { Available = 0 }
 
     public class TextToSpeech : Java.Lang.Object

@@ -6,7 +6,7 @@ using Android.Graphics;
 
 namespace Android.Views
 {
-    public enum LayerType { None, Software, Hardware }
+    public enum LayerType { Software }
 
     [Flags]
     public enum WindowManagerFlags { KeepScreenOn = 128 }
@@ -21,7 +21,6 @@ namespace Android.Views
     public class View : Java.Lang.Object
     {
         public View() { }
-        public View(Context context) { Context = context; }
 
         public Context Context { get; }
         public int Width { get; set; }
@@ -35,11 +34,8 @@ namespace Android.Views
         readonly List<View> children = new List<View>();
 
         public ViewGroup() { }
-        public ViewGroup(Context context) : base(context) { }
 
-        public int ChildCount => children.Count;
         public View GetChildAt(int index) => index >= 0 && index < children.Count ? children[index] : null;
-        public void AddView(View child) => children.Add(child);
 
         protected virtual bool DrawChild(Canvas canvas, View child, long drawingTime) => true;
     }
@@ -51,28 +47,14 @@ namespace Android.Widget
 
     public class LinearLayout : ViewGroup
     {
-        public LinearLayout() { }
-        public LinearLayout(Context context) : base(context) { }
     }
 
     public class ListView : ViewGroup
     {
-        public ListView() { }
-        public ListView(Context context) : base(context) { }
-    }
-
-    public class ImageView : View
-    {
-        public ImageView() { }
-        public ImageView(Context context) : base(context) { }
     }
 
     public class TextView : View
     {
-        public TextView() { }
-        public TextView(Context context) : base(context) { }
-
-        public string Text { get; set; }
         public void SetTextColor(Color color) { }
     }
 }

@@ -46,7 +46,7 @@ namespace XLabs.Platform.Device
 
 namespace XLabs.Platform.Services
 {
-	public enum NetworkStatus { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaWiFiNetwork }
+	public enum NetworkStatus { NotReachable, ReachableViaWiFiNetwork }
 
 	public interface INetwork
 	{
@@ -69,7 +69,7 @@ namespace XLabs.Platform.Services.Geolocation
 
 namespace XLabs.Platform.Services.Media
 {
-	public enum CameraDevice { Rear, Front }
+	public enum CameraDevice { Front }
 
 	public class CameraMediaStorageOptions
 	{

@@ -39,14 +39,7 @@ namespace Xamarin.Forms.Platform.Android
 
 	public class ElementChangedEventArgs<TElement> : System.EventArgs where TElement : Element
 	{
-		public ElementChangedEventArgs (TElement oldElement, TElement newElement)
-		{
-			OldElement = oldElement;
-			NewElement = newElement;
-		}
-
 		public TElement OldElement { get; private set; }
-		public TElement NewElement { get; private set; }
 	}
 
 	public class VisualElementRenderer<TElement> : ViewGroup where TElement : VisualElement
@@ -55,13 +48,6 @@ namespace Xamarin.Forms.Platform.Android
 
 		protected virtual void OnElementChanged (ElementChangedEventArgs<TElement> e)
 		{
-		}
-
-		public void SetElement (TElement element)
-		{
-			var old = Element;
-			Element = element;
-			OnElementChanged (new ElementChangedEventArgs<TElement> (old, element));
 		}
 	}
 

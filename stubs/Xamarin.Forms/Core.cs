@@ -13,7 +13,7 @@ using System.Windows.Input;
 
 namespace Xamarin.Forms
 {
-	public enum BindingMode { Default, TwoWay, OneWay, OneWayToSource, OneTime }
+	public enum BindingMode { Default, TwoWay, OneWay }
 
 	public class BindableProperty
 	{
@@ -116,11 +116,6 @@ namespace Xamarin.Forms
 		{
 			bindings [targetProperty] = (Binding)binding;
 			ApplyBinding (targetProperty);
-		}
-
-		public void SetBinding (BindableProperty targetProperty, string path)
-		{
-			SetBinding (targetProperty, new Binding (path));
 		}
 
 		void ApplyBinding (BindableProperty property)
@@ -248,11 +243,6 @@ namespace Xamarin.Forms
 			}));
 		}
 
-		public static void Unsubscribe<TSender, TArgs> (object subscriber, string message) where TSender : class
-		{
-			lock (subscriptions) subscriptions.RemoveAll (s => s.Item1 == subscriber && s.Item2 == message);
-		}
-
 		public static void Send<TSender, TArgs> (TSender sender, string message, TArgs args) where TSender : class
 		{
 			List<Tuple<object, string, Action<object, object>>> current;
@@ -281,7 +271,7 @@ namespace Xamarin.Forms
 		}
 	}
 
-	public enum TargetPlatform { Other, iOS, Android, WinPhone, Windows }
+	public enum TargetPlatform { Other, iOS, Android }
 
 	public static class Device
 	{
@@ -308,12 +298,6 @@ namespace Xamarin.Forms
 			public override void Post (SendOrPostCallback d, object state)
 			{
 				queue.Add (() => d (state));
-			}
-
-			public override void Send (SendOrPostCallback d, object state)
-			{
-				if (Thread.CurrentThread == mainThread) d (state);
-				else InvokeOnMainThreadAsync (() => d (state)).Wait ();
 			}
 		}
 

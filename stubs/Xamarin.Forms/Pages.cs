@@ -9,7 +9,6 @@ namespace Xamarin.Forms
 {
 	public interface INavigation
 	{
-		IReadOnlyList<Page> NavigationStack { get; }
 		IReadOnlyList<Page> ModalStack { get; }
 		Task PushAsync (Page page);
 		Task<Page> PopAsync ();
@@ -80,12 +79,10 @@ namespace Xamarin.Forms
 		public string Title { get; set; }
 		public FileImageSource Icon { get; set; }
 		public Thickness Padding { get; set; }
-		public bool IsBusy { get; set; }
 		public IList<ToolbarItem> ToolbarItems { get; private set; }
 		public INavigation Navigation { get; private set; }
 		public bool IsAppeared { get { return appeared; } }
 
-		public event EventHandler Appearing;
 		public event EventHandler Disappearing;
 
 		protected virtual void OnAppearing ()
@@ -106,7 +103,6 @@ namespace Xamarin.Forms
 			if (appeared) return;
 			appeared = true;
 			OnAppearing ();
-			Appearing?.Invoke (this, EventArgs.Empty);
 			foreach (var child in ShownChildren.ToList ()) child.SendAppearing ();
 		}
 
@@ -160,10 +156,6 @@ namespace Xamarin.Forms
 
 		static List<Page> Modals {
 			get { return Application.Current.ModalStack; }
-		}
-
-		public IReadOnlyList<Page> NavigationStack {
-			get { return NavigationPage.Stack; }
 		}
 
 		public IReadOnlyList<Page> ModalStack {

@@ -5,14 +5,14 @@ using System.Globalization;
 
 namespace Xamarin.Forms
 {
-	public enum TextAlignment { Start, Center, End }
-	public enum LineBreakMode { NoWrap, WordWrap, CharacterWrap, HeadTruncation, TailTruncation, MiddleTruncation }
-	[Flags] public enum FontAttributes { None = 0, Bold = 1, Italic = 2 }
-	public enum Aspect { AspectFit, AspectFill, Fill }
-	public enum StackOrientation { Vertical, Horizontal }
-	public enum TableIntent { Menu, Settings, Form, Data }
+	public enum TextAlignment { Start, Center }
+	public enum LineBreakMode { TailTruncation }
+	[Flags] public enum FontAttributes { None = 0, Bold = 1 }
+	public enum Aspect { AspectFit, Fill }
+	public enum StackOrientation { Horizontal }
+	public enum TableIntent { Menu, Settings }
 	public enum GridUnitType { Absolute, Star, Auto }
-	public enum ToolbarItemOrder { Default, Primary, Secondary }
+	public enum ToolbarItemOrder { Default }
 
 	public struct Color
 	{
@@ -153,11 +153,6 @@ namespace Xamarin.Forms
 	public class FormattedString
 	{
 		public IList<Span> Spans { get; } = new List<Span> ();
-
-		public override string ToString ()
-		{
-			return string.Concat (((List<Span>)Spans).ConvertAll (s => s.Text));
-		}
 	}
 
 	public abstract class ImageSource
@@ -216,13 +211,11 @@ namespace Xamarin.Forms
 
 	public class ItemTappedEventArgs : EventArgs
 	{
-		public ItemTappedEventArgs (object group, object item)
+		public ItemTappedEventArgs (object item)
 		{
-			Group = group;
 			Item = item;
 		}
 
-		public object Group { get; private set; }
 		public object Item { get; private set; }
 	}
 

@@ -34,7 +34,6 @@ namespace Xamarin.Forms
 
 		public Color BackgroundColor { get { return (Color)GetValue (BackgroundColorProperty); } set { SetValue (BackgroundColorProperty, value); } }
 		public double Opacity { get { return (double)GetValue (OpacityProperty); } set { SetValue (OpacityProperty, value); } }
-		public bool IsVisible { get; set; } = true;
 		public bool IsEnabled { get; set; } = true;
 		public double WidthRequest { get; set; } = -1;
 		public double HeightRequest { get; set; } = -1;
@@ -71,13 +70,10 @@ namespace Xamarin.Forms
 	public class TapGestureRecognizer : Element, IGestureRecognizer
 	{
 		public ICommand Command { get; set; }
-		public object CommandParameter { get; set; }
-		public event EventHandler Tapped;
 
 		public void SendTapped (View sender)
 		{
-			Command?.Execute (CommandParameter);
-			Tapped?.Invoke (sender, EventArgs.Empty);
+			Command?.Execute (null);
 		}
 	}
 
@@ -168,8 +164,6 @@ namespace Xamarin.Forms
 	{
 		View content;
 
-		public Thickness Padding { get; set; }
-
 		public View Content {
 			get { return content; }
 			set { content = Adopt (value); }
@@ -204,18 +198,15 @@ namespace Xamarin.Forms
 	{
 		public static readonly BindableProperty TextColorProperty = BindableProperty.Create ("TextColor", typeof(Color), typeof(Button), Color.Default);
 		public static readonly BindableProperty FontSizeProperty = BindableProperty.Create ("FontSize", typeof(double), typeof(Button), 14.0);
-		public static readonly BindableProperty BorderRadiusProperty = BindableProperty.Create ("BorderRadius", typeof(int), typeof(Button), 5);
 
 		public string Text { get; set; }
-		public Color TextColor { get { return (Color)GetValue (TextColorProperty); } set { SetValue (TextColorProperty, value); } }
 		public double FontSize { get { return (double)GetValue (FontSizeProperty); } set { SetValue (FontSizeProperty, value); } }
 		public ICommand Command { get; set; }
-		public object CommandParameter { get; set; }
 		public event EventHandler Clicked;
 
 		public void SendClicked ()
 		{
-			Command?.Execute (CommandParameter);
+			Command?.Execute (null);
 			Clicked?.Invoke (this, EventArgs.Empty);
 		}
 	}
@@ -228,7 +219,6 @@ namespace Xamarin.Forms
 		public string Placeholder { get; set; }
 		public bool IsPassword { get; set; }
 		public Keyboard Keyboard { get; set; } = Keyboard.Default;
-		public Color TextColor { get { return (Color)GetValue (TextColorProperty); } set { SetValue (TextColorProperty, value); } }
 	}
 
 	public class Image : View
@@ -254,13 +244,12 @@ namespace Xamarin.Forms
 	{
 		public string Text { get; set; }
 		public ICommand Command { get; set; }
-		public object CommandParameter { get; set; }
 		public bool IsDestructive { get; set; }
 		public event EventHandler Clicked;
 
 		public void Activate ()
 		{
-			Command?.Execute (CommandParameter);
+			Command?.Execute (null);
 			Clicked?.Invoke (this, EventArgs.Empty);
 		}
 	}
@@ -281,7 +270,6 @@ namespace Xamarin.Forms
 	public class Cell : Element
 	{
 		public double Height { get; set; } = -1;
-		public bool IsEnabled { get; set; } = true;
 		public IList<MenuItem> ContextActions { get; } = new List<MenuItem> ();
 		public event EventHandler Tapped;
 
@@ -303,12 +291,11 @@ namespace Xamarin.Forms
 		public Color TextColor { get { return (Color)GetValue (TextColorProperty); } set { SetValue (TextColorProperty, value); } }
 		public Color DetailColor { get { return (Color)GetValue (DetailColorProperty); } set { SetValue (DetailColorProperty, value); } }
 		public ICommand Command { get; set; }
-		public object CommandParameter { get; set; }
 
 		public override void OnTapped ()
 		{
 			base.OnTapped ();
-			Command?.Execute (CommandParameter);
+			Command?.Execute (null);
 		}
 	}
 
@@ -321,7 +308,6 @@ namespace Xamarin.Forms
 
 	public class EntryCell : Cell
 	{
-		public string Label { get; set; }
 		public string Text { get; set; }
 		public string Placeholder { get; set; }
 	}
@@ -354,8 +340,6 @@ namespace Xamarin.Forms
 		public bool IsGroupingEnabled { get; set; }
 		public bool IsPullToRefreshEnabled { get; set; }
 		public bool IsRefreshing { get; set; }
-		public bool HasUnevenRows { get; set; }
-		public int RowHeight { get; set; } = -1;
 		public object Header { get; set; }
 		public object Footer { get; set; }
 		public Color SeparatorColor { get; set; }
@@ -379,17 +363,11 @@ namespace Xamarin.Forms
 			Refreshing?.Invoke (this, EventArgs.Empty);
 		}
 
-		public void EndRefresh ()
-		{
-			IsRefreshing = false;
-		}
-
 		// What a person taps: the row of item.
 		public void NotifyRowTapped (object item)
 		{
-			var group = IsGroupingEnabled ? ItemsSource?.Cast<IEnumerable> ().FirstOrDefault (g => g.Cast<object> ().Contains (item)) : null;
 			SelectedItem = item;
-			ItemTapped?.Invoke (this, new ItemTappedEventArgs (group, item));
+			ItemTapped?.Invoke (this, new ItemTappedEventArgs (item));
 		}
 
 		Cell MakeCell (DataTemplate template, object item)
@@ -446,7 +424,6 @@ namespace Xamarin.Forms
 	{
 		public TableRoot Root { get; set; } = new TableRoot ();
 		public TableIntent Intent { get; set; }
-		public bool HasUnevenRows { get; set; }
 
 		public override IEnumerable<Element> LogicalChildren {
 			get { return Root.SelectMany (section => section); }
