@@ -1,6 +1,5 @@
 // Stands in for Xamarin.Android's Mono.Android.
 using System;
-using System.Collections.Generic;
 using Android.Content;
 using Android.Graphics;
 
@@ -20,8 +19,6 @@ namespace Android.Views
 
     public class View : Java.Lang.Object
     {
-        public View() { }
-
         public Context Context { get; }
         public int Width { get; set; }
         public int Height { get; set; }
@@ -31,11 +28,8 @@ namespace Android.Views
 
     public class ViewGroup : View
     {
-        readonly List<View> children = new List<View>();
-
-        public ViewGroup() { }
-
-        public View GetChildAt(int index) => index >= 0 && index < children.Count ? children[index] : null;
+        // Nothing adds child views here, so there is none to hand back.
+        public View GetChildAt(int index) => null;
 
         protected virtual bool DrawChild(Canvas canvas, View child, long drawingTime) => true;
     }

@@ -276,11 +276,10 @@ namespace Xamarin.Forms
 	public static class Device
 	{
 		static readonly BlockingCollection<Action> queue = new BlockingCollection<Action> ();
-		static readonly Thread mainThread;
 
 		static Device ()
 		{
-			mainThread = new Thread (() => {
+			var mainThread = new Thread (() => {
 				SynchronizationContext.SetSynchronizationContext (new MainThreadContext ());
 				foreach (var action in queue.GetConsumingEnumerable ()) {
 					try {
