@@ -15,6 +15,8 @@ namespace Android.Graphics
         public int Width => Skia.Width;
         public int Height => Skia.Height;
 
+        public void Recycle() => Skia.Dispose();
+
         public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter)
         {
             var sampling = filter ? new SKSamplingOptions(SKFilterMode.Linear, SKMipmapMode.Linear) : new SKSamplingOptions(SKFilterMode.Nearest);

@@ -11,11 +11,11 @@ namespace Bodyweight
 		Task UploadImage (MediaFile image);
 		Task AddPremiumWorkout (Workout workout);
 		Task<List<WorkoutLog>> GetRecentLogsAsync ();
-		void LogWorkoutAsync (Workout workout);
+		Task LogWorkoutAsync (Workout workout);
 		void LogOut ();
 		Task<User> SignUpAsync (string email, string password, string lang, string device);
 		Task<User> SignInAsync (string email, string password);
-		void ResetPasswordAsync (string email);
+		Task ResetPasswordAsync (string email);
 		void SetAskedForReview ();
 	}
 

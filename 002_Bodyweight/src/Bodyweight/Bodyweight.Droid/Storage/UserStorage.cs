@@ -23,7 +23,9 @@ namespace Bodyweight.Droid
             // Shrink if the image is too large
             if (Math.Max(bmp.Width, bmp.Height) > 1000)
             {
+                var original = bmp;
                 bmp = Bitmap.CreateScaledBitmap(bmp, (int)((float)bmp.Width / 2f), (int)((float)bmp.Height / 2f), false);
+                original.Recycle();
             }
 
             byte[] imageData;
@@ -32,6 +34,7 @@ namespace Bodyweight.Droid
                 bmp.Compress(Bitmap.CompressFormat.Jpeg, 100, stream);
                 imageData = stream.ToArray();
             }
+            bmp.Recycle();
 
             var profileImage = new ParseFile("profile-thumbnail.jpg", imageData);
             await profileImage.SaveAsync();
@@ -72,7 +75,7 @@ namespace Bodyweight.Droid
             return workouts;
         }
 
-        public async void LogWorkoutAsync(Workout workout)
+        public async Task LogWorkoutAsync(Workout workout)
         {
             var newLog = new ParseObject("WorkoutLog")
             {
@@ -115,7 +118,7 @@ namespace Bodyweight.Droid
             return null;
         }
 
-        public async void ResetPasswordAsync(string email)
+        public async Task ResetPasswordAsync(string email)
         {
             await ParseUser.RequestPasswordResetAsync(email);
         }
