@@ -34,6 +34,16 @@ namespace Bodyweight.Tests
 			return On (() => page.Title);
 		}
 
+		// The host hands the media picker a photo of the given size.
+		static void HandPhoto (int width, int height)
+		{
+			var photo = Path.GetTempFileName ();
+			using (var bitmap = new SKBitmap (width, height))
+			using (var stream = System.IO.File.OpenWrite (photo))
+				bitmap.Encode (stream, SKEncodedImageFormat.Jpeg, 90);
+			MediaPicker.HandPhoto (photo);
+		}
+
 		[Fact]
 		public async Task CreatesAnAccountOrShowsTheServersReason ()
 		{
@@ -79,6 +89,11 @@ namespace Bodyweight.Tests
 			var user = await SignUp ();
 			await OpenAccount ();
 			await Tap ("Have an account? Log in");
+
+			await Tap ("Forgot your password? ");
+			(await Dialog<Acr.UserDialogs.PromptArguments> (p => p.Title == "Reset Password")).SetResult (true, "");
+			await Answer ("Error", false);
+			Assert.DoesNotContain (Lines, l => l.StartsWith ("alert: Email sent: "));
 
 			await Tap ("Forgot your password? ");
 			(await Dialog<Acr.UserDialogs.PromptArguments> (p => p.Title == "Reset Password")).SetResult (true, user.Email);
@@ -127,11 +142,7 @@ namespace Bodyweight.Tests
 			await Task.Delay (500);
 			Assert.Equal (DefaultPicture, picture.ImageUrl);
 
-			var photo = Path.GetTempFileName ();
-			using (var bitmap = new SKBitmap (2000, 1200))
-			using (var stream = System.IO.File.OpenWrite (photo))
-				bitmap.Encode (stream, SKEncodedImageFormat.Jpeg, 90);
-			MediaPicker.HandPhoto (photo);
+			HandPhoto (2000, 1200);
 			await Tap (picture);
 			(await Dialog<ActionSheetArguments> (a => true)).SetResult ("Select an existing image");
 
@@ -143,6 +154,27 @@ namespace Bodyweight.Tests
 				Assert.Equal (1000, uploaded.Width);
 				Assert.Equal (600, uploaded.Height);
 			}
+		}
+
+		[Fact]
+		public async Task RevokedSessionStopsTheRefreshAndTheFailedUploadIsShown ()
+		{
+			var user = await SignUp ();
+			await Start (user);
+			await Shown<AllCategoriesPage> ();
+			await Revoke (user);
+			await Menu ("My Account");
+			var page = await Shown<AccountPage> ();
+
+			await Find<Label> ("Couldn't load workouts");
+			Assert.False (await On (() => Descendants (page).OfType<ListView> ().Single ().IsRefreshing));
+
+			HandPhoto (100, 100);
+			await Tap ((await All<CircleImage> ()).First ());
+			(await Dialog<ActionSheetArguments> (a => true)).SetResult ("Select an existing image");
+			await Answer ("Problem", false);
+			Assert.Equal ("loading done", Lines.Last (l => l.StartsWith ("loading")));
+			ParseUser.LogOut ();
 		}
 	}
 }

@@ -61,6 +61,12 @@ namespace Bodyweight.Tests
 			(await new HttpClient ().SendAsync (request)).EnsureSuccessStatusCode ();
 		}
 
+		// The user's password is changed elsewhere, which ends the sessions the app holds.
+		public static Task Revoke (ParseUser user)
+		{
+			return Master (HttpMethod.Put, "users/" + user.ObjectId, "{\"password\":\"changed\"}");
+		}
+
 		public MainActivity Activity { get; private set; }
 
 		// The host turns the phone's connection on or off.

@@ -74,6 +74,7 @@ namespace Bodyweight.Tests
 			var tags = new [] { Unique ("b"), Unique ("a") };
 			var both = await Exercise (Unique ("Both"), tags);
 			var one = await Exercise (Unique ("One"), tags [0]);
+			var upper = await Exercise (Unique ("Upper"), tags [1].ToUpper ());
 			await Start ();
 			await Menu ("Exercises");
 
@@ -82,11 +83,19 @@ namespace Bodyweight.Tests
 			await WaitFor (() => !list.IsRefreshing, "the exercises");
 			var groups = ((IEnumerable<ListGroup<Exercise>>)list.ItemsSource).ToList ();
 			Assert.Equal (groups.Select (g => g.Name).OrderBy (n => n), groups.Select (g => g.Name));
-			Assert.Equal (new [] { Name (both) }, groups.Single (g => g.Name == tags [1].ToUpper ()).Select (e => e.Name));
+			Assert.Equal (new [] { Name (both), Name (upper) }.OrderBy (n => n), groups.Single (g => g.Name == tags [1].ToUpper ()).Select (e => e.Name).OrderBy (n => n));
 			Assert.Equal (new [] { Name (both), Name (one) }.OrderBy (n => n), groups.Single (g => g.Name == tags [0].ToUpper ()).Select (e => e.Name).OrderBy (n => n));
 
 			await Tap (Name (one));
-			Assert.Equal (Name (one), (await Shown<ExercisePage> ()).Title);
+			var exercisePage = await Shown<ExercisePage> ();
+			Assert.Equal (Name (one), exercisePage.Title);
+
+			// once closed, its images no longer fade
+			await On (() => exercisePage.Navigation.PopAsync ());
+			var image = (await All<Image> (exercisePage)).First ();
+			var opacities = new HashSet<double> ();
+			for (var i = 0; i < 35; i++, await Task.Delay (100)) opacities.Add (await On (() => image.Opacity));
+			Assert.Single (opacities);
 		}
 
 		[Fact]

@@ -60,6 +60,10 @@ namespace Bodyweight.Tests
 			Assert.Equal ("speech: Get ready!", spoken.First ());
 			Assert.Contains ("speech: Rest for 1 seconds, and get ready for " + b + "!", spoken);
 			Assert.Equal ("speech: Great job! Workout finished!", spoken.Last ());
+
+			// a workout of no sets ends after its last exercise too
+			await StartWorkout (0, Unique ("None"));
+			await WaitFor (() => Top () as WorkoutFinishedPage, "the finished page", 40);
 		}
 
 		[Fact]
@@ -110,8 +114,11 @@ namespace Bodyweight.Tests
 			await Tap ("Close");
 			await Shown<WorkoutPage> ();
 
-			await On (() => Application.Current.MainPage.Navigation.PushModalAsync (new WorkoutFinishedPage (new Workout (), true)));
+			await Revoke (user);
+			await On (() => Application.Current.MainPage.Navigation.PushModalAsync (new WorkoutFinishedPage (new Workout { ObjectId = workout.ObjectId }, true)));
 			Assert.DoesNotContain (await All<Button> (), b => b.Text == "Love it!");
+			await Answer ("Error", false);
+			ParseUser.LogOut ();
 		}
 	}
 }

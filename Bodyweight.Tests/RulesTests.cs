@@ -23,12 +23,13 @@ namespace Bodyweight.Tests
 		{
 			var tag = Unique ("tag");
 			var exercise = await Exercise (Unique ("Checkable"), tag, Unique ("other"));
+			var upper = await Exercise (Unique ("Upper"), tag.ToUpper ());
 			await Start ();
 
 			var groups = await await On (DataHelper.CategorizedCheckExercises);
 			var group = groups.Single (g => g.Name == tag.ToUpper ());
-			Assert.Equal (exercise.ObjectId, group.Single ().Object.ObjectId);
-			Assert.False (group.Single ().Checked);
+			Assert.Equal (new [] { exercise.ObjectId, upper.ObjectId }.OrderBy (id => id), group.Select (c => c.Object.ObjectId).OrderBy (id => id));
+			Assert.DoesNotContain (group, c => c.Checked);
 			Assert.Equal (2, groups.Count (g => g.Any (c => c.Object.ObjectId == exercise.ObjectId)));
 		}
 	}

@@ -1,5 +1,5 @@
+using System;
 using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
 using Parse;
 using Xamarin.Forms;
@@ -42,11 +42,27 @@ namespace Bodyweight.Tests
 		public async Task RevokedSessionIsLoggedOutThenRootPage ()
 		{
 			var user = await SignUp ();
-			await Master (HttpMethod.Put, "users/" + user.ObjectId, "{\"password\":\"changed\"}");
+			await Revoke (user);
 			await Start (user);
 
 			await WaitFor (() => Application.Current.MainPage as RootPage, "RootPage");
 			Assert.Null (ParseUser.CurrentUser);
+		}
+
+		[Fact]
+		public async Task LoggedInWithTheServerOutOfReachShowsRootPageAndSaysTheCategoriesDidNotLoad ()
+		{
+			var user = await SignUp ();
+			Environment.SetEnvironmentVariable ("PARSE_SERVER_URL", "http://127.0.0.1:9/parse/");
+			try {
+				await Start (user);
+				await WaitFor (() => Application.Current.MainPage as RootPage, "RootPage");
+				await Answer ("Error", false);
+				Assert.False (await On (() => ((ListView)((ContentPage)Top ()).Content).IsRefreshing));
+			} finally {
+				Environment.SetEnvironmentVariable ("PARSE_SERVER_URL", ServerUrl);
+				ParseClient.Initialize (new ParseClient.Configuration { ApplicationId = "YOUR_PARSE_APPLICATION_ID", Server = ServerUrl });
+			}
 		}
 
 		[Fact]

@@ -95,6 +95,9 @@ namespace Bodyweight
 						
 					} catch (TaskCanceledException) {
 						//do nothing
+					} catch (Exception ex) {
+						NativeController.DismissLoading();
+						await DisplayAlert("Problem", ex.Message, "Ok");
 					}
 				})
 			};
@@ -185,30 +188,36 @@ namespace Bodyweight
 			};
 
 			logListView.Refreshing += async (sender, e) => {
-				logList = await userStorage.GetRecentLogsAsync ();
+				try {
+					logList = await userStorage.GetRecentLogsAsync ();
 			
-				groups = new List<ListGroup<WorkoutLog>>();
-				recentLogsGroup = new ListGroup<WorkoutLog>("Recent workouts");
+					groups = new List<ListGroup<WorkoutLog>>();
+					recentLogsGroup = new ListGroup<WorkoutLog>("Recent workouts");
 
-				foreach (var workoutLog in logList) {
-					recentLogsGroup.Add (workoutLog);
+					foreach (var workoutLog in logList) {
+						recentLogsGroup.Add (workoutLog);
+					}
+
+					if (logList.Count == 0) {
+						listStackLayout.Children.Remove(logListView);
+						loadedOnce = false;
+
+						listStackLayout.Children.Add (new Label {
+							Text = "\nNo workouts have been logged yet",
+							TextColor = Color.Gray,
+							XAlign = TextAlignment.Center
+						});
+					}
+
+					groups.Add (recentLogsGroup);
+					var totalWorkouts = await userStorage.LogCountAsync();
+					totalWorkoutsLabel.Text = String.Format("{0} workouts performed", totalWorkouts);
+					logListView.ItemsSource = groups;
+					logListView.IsRefreshing = false;
+				} catch (Exception) {
+					totalWorkoutsLabel.Text = "Couldn't load workouts";
+					logListView.IsRefreshing = false;
 				}
-
-				if (logList.Count == 0) {
-					listStackLayout.Children.Remove(logListView);
-
-					listStackLayout.Children.Add (new Label {
-						Text = "\nNo workouts have been logged yet",
-						TextColor = Color.Gray,
-						XAlign = TextAlignment.Center
-					});
-				}
-
-				groups.Add (recentLogsGroup);
-				var totalWorkouts = await userStorage.LogCountAsync();
-				totalWorkoutsLabel.Text = String.Format("{0} workouts performed", totalWorkouts);
-				logListView.ItemsSource = groups;
-				logListView.IsRefreshing = false;
 			};
 
 			logListView.ItemTemplate.SetBinding(TextCell.TextProperty, "Workout.Name");

@@ -24,7 +24,7 @@ namespace Bodyweight
 			BackgroundColor = Device.OnPlatform (Color.Transparent, Color.White, Color.White);
 		}
 
-		protected override void OnAppearing()
+		protected override async void OnAppearing()
 		{
 			base.OnAppearing ();
 
@@ -36,7 +36,7 @@ namespace Bodyweight
 			var workoutLengthLabel = new Label
 			{ 
 				HorizontalOptions = LayoutOptions.Center, 
-				Text = string.Format("{0:00}:{1:00}", _workout.WorkoutLength.Minutes, _workout.WorkoutLength.Seconds),
+				Text = string.Format("{0:00}:{1:00}", (int)_workout.WorkoutLength.TotalMinutes, _workout.WorkoutLength.Seconds),
 				TextColor = Color.Gray,
 				FontSize = 30
 			};
@@ -93,7 +93,7 @@ namespace Bodyweight
 			{
 				if(user != null) 
 				{
-					userStorage.LogWorkoutAsync (_workout);
+					await userStorage.LogWorkoutAsync (_workout);
 
 					var analyticsStorage = Resolver.Resolve<IAnalyticsStorage>();
 					analyticsStorage.Track("_workoutFinished", new Dictionary<string, string> 
@@ -104,7 +104,9 @@ namespace Bodyweight
 				}
 			}
 			catch(Exception) 
-			{}
+			{
+				await DisplayAlert("Error", "Couldn't log your workout", "Ok");
+			}
 		}
 
 		private static StackLayout CreatePageLayout (Label workoutLengthLabel, Button closeButton, StackLayout reviewLayout) 

@@ -55,11 +55,19 @@ namespace Bodyweight
 
             _listView.Refreshing += async (sender, e) =>
             {
-                categories = await Resolver.Resolve<ICategoryStorage>().GetAsync();
-                var root = categories.Where(x => x.ParentCategory == null).ToList();
-                root.Insert(0, new Category { Name = myWorkoutsString });
-                _listView.ItemsSource = root;
-                _listView.IsRefreshing = false;
+                try
+                {
+                    categories = await Resolver.Resolve<ICategoryStorage>().GetAsync();
+                    var root = categories.Where(x => x.ParentCategory == null).ToList();
+                    root.Insert(0, new Category { Name = myWorkoutsString });
+                    _listView.ItemsSource = root;
+                    _listView.IsRefreshing = false;
+                }
+                catch (Exception)
+                {
+                    _listView.IsRefreshing = false;
+                    await DisplayAlert("Error", "Couldn't load the workouts. Try again later", "Ok");
+                }
             };
                 
             _listView.ItemSelected += (sender, e) =>
@@ -76,6 +84,7 @@ namespace Bodyweight
                     if (currentUser == null)
                     {
                         Device.OnPlatform(RedirectTabbedPage, RedirectMasterDetailPage, RedirectTabbedPage);
+                        ((ListView)sender).SelectedItem = null;
                         return;
                     }
                     Navigation.PushAsync(new MyWorkoutsPage());

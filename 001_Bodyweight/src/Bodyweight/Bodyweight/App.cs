@@ -41,19 +41,13 @@ namespace Bodyweight
                         if (t.Exception.InnerExceptions.Any(x => x.Message.ToLower().Contains("invalid session")))
                         {
                             userStorage.LogOut();
-                            Device.BeginInvokeOnMainThread(() =>
-                            {
-                                CreateMainPage();
-                            });
                         }
                     }
-                    else
+
+                    Device.BeginInvokeOnMainThread(() =>
                     {
-                        Device.BeginInvokeOnMainThread(() =>
-                        {
-                            CreateMainPage();
-                        });
-                    }
+                        CreateMainPage();
+                    });
                 });
 
                 Device.OnPlatform(iOS: () => {

@@ -272,7 +272,7 @@ namespace Bodyweight
             CurrentTimeLabel.Text = String.Format("{0:00}:{1:00}", time.Minutes, time.Seconds);
 
             time = TimeSpan.FromSeconds(_totalWorkoutLength);
-            TotalTimeRemainingLabel.Text = String.Format("{0:00}:{1:00}", time.Minutes, time.Seconds);
+            TotalTimeRemainingLabel.Text = String.Format("{0:00}:{1:00}", (int)time.TotalMinutes, time.Seconds);
 
             ExerciseProgressLabel.Text = (_currentExercise + 1) + " of " + _workout.Exercises.Count;
 
@@ -319,7 +319,7 @@ namespace Bodyweight
             CurrentExerciseLabel.Text = "Rest";
             NextExerciseLabel.Text = nextExercise == null ? "This is the last exercise!" : nextExercise.Name;
 
-            if (setsLeftInExercise == 1 && nextExercise == null)
+            if (setsLeftInExercise <= 1 && nextExercise == null)
             {
                 FinishWorkout();
                 return;

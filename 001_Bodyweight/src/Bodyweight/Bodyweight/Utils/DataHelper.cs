@@ -16,7 +16,7 @@ namespace Bodyweight
 
             var categorized =
                 (from x in exercises.SelectMany(x => x.Tags) // flatten tags from exercises
-                         group x by x into tag // group identical tags together
+                         group x by x.ToUpper() into tag // group tags that differ only in case together
                          select new { key = tag, tag }) // map to anonymous type
                         .Select(x => x.tag.First().ToUpper()) // map to tag
                         .OrderBy(x => x); // order alphabetically
@@ -44,7 +44,7 @@ namespace Bodyweight
 
             var categorized =
                 (from x in exercises.SelectMany(x => x.Tags) // flatten tags from exercises
-                         group x by x into tag // group identical tags together
+                         group x by x.ToUpper() into tag // group tags that differ only in case together
                          select new { key = tag, tag }) // map to anonymous type
                         .Select(x => x.tag.First().ToUpper()) // map to tag
                         .OrderBy(x => x); // order alphabetically

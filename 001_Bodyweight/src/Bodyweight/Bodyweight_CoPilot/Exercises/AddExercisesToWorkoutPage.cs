@@ -74,7 +74,7 @@ namespace Bodyweight
 		public void AddExercises() {
 			foreach (var exerciseGroup in _checkableExercises) {
 				foreach (var checkedExercise in exerciseGroup) {
-					if(checkedExercise.Checked) {
+					if(checkedExercise.Checked && !_workoutExercises.Exists(x => x.ObjectId == checkedExercise.Object.ObjectId)) {
 						_workoutExercises.Add(checkedExercise.Object);
 					}
 				}

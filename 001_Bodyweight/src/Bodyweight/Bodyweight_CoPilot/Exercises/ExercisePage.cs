@@ -6,6 +6,8 @@ namespace Bodyweight
 	public class ExercisePage : ExtendedContentPage
 	{
 		private bool showingPrim;
+		private bool hidden;
+		private Action fadeOnAppearing;
 		public ExercisePage (Exercise exercise, Image preLoadedImage = null)
 		{
 			showingPrim = true;
@@ -67,9 +69,26 @@ namespace Bodyweight
 			showingPrim = !showingPrim;
 
 			Device.StartTimer (TimeSpan.FromSeconds (1.5), () => {
-				FadeImages(primImage, endImage);
+				if (hidden)
+					fadeOnAppearing = () => FadeImages(primImage, endImage);
+				else
+					FadeImages(primImage, endImage);
 				return false;
 			});
+		}
+
+		protected override void OnAppearing ()
+		{
+			base.OnAppearing ();
+			hidden = false;
+			fadeOnAppearing?.Invoke ();
+			fadeOnAppearing = null;
+		}
+
+		protected override void OnDisappearing ()
+		{
+			base.OnDisappearing ();
+			hidden = true;
 		}
 	}
 }

@@ -83,7 +83,7 @@ namespace Bodyweight
 			if(result.Ok){
 				try{
 					NativeController.ShowLoading();
-					Resolver.Resolve<IUserStorage>().ResetPasswordAsync (result.Text);
+					await Resolver.Resolve<IUserStorage>().ResetPasswordAsync (result.Text);
 					NativeController.DismissLoading();
 					dlg.Alert("An email has been sent to your inbox with information on how to reset your password.", "Email sent", "Ok");
 				}catch (System.Exception){
