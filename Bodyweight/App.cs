@@ -13,7 +13,7 @@ namespace Bodyweight
     public class App : Application
     {
         NavigationPage workoutNavPage;
-        NavigationPage excercisesNavPage;
+        NavigationPage exercisesNavPage;
         NavigationPage accountNavPage;
         NavigationPage aboutNavPage;
         NavigationPage extraMaterialNavPage;
@@ -101,44 +101,44 @@ namespace Bodyweight
             workoutNavPage = new NavigationPage
             {
                 Title = "Workouts",
-                Icon = new FileImageSource().File = "document.png"
+                Icon = "document.png"
             };
-            var docPage = new AllCategoriesPage();
-            workoutNavPage.PushAsync(docPage);
+            var allCategoriesPage = new AllCategoriesPage();
+            workoutNavPage.PushAsync(allCategoriesPage);
 
-            excercisesNavPage = new NavigationPage
+            exercisesNavPage = new NavigationPage
             {
                 Title = "Excercises",
-                Icon = new FileImageSource().File = "list.png"
+                Icon = "list.png"
             };
-            var docPage1 = new ExercisesPage();
-            excercisesNavPage.PushAsync(docPage1);
+            var exercisesPage = new ExercisesPage();
+            exercisesNavPage.PushAsync(exercisesPage);
 
             accountNavPage = new NavigationPage
             {
                 Title = "My Account",
-                Icon = new FileImageSource().File = "user.png"
+                Icon = "user.png"
             };
-            var docPage2 = new AccountPage();
-            accountNavPage.PushAsync(docPage2);
+            var accountPage = new AccountPage();
+            accountNavPage.PushAsync(accountPage);
 
             extraMaterialNavPage = new NavigationPage
             {
                 Title = "Extra Material",
-                Icon = new FileImageSource().File = "video.png"
+                Icon = "video.png"
             };
-            var docPage3 = new ExtraMaterialPage();
-            extraMaterialNavPage.PushAsync(docPage3);
+            var extraMaterialPage = new ExtraMaterialPage();
+            extraMaterialNavPage.PushAsync(extraMaterialPage);
 
 
             aboutNavPage = new NavigationPage
             {
                 Title = "About",
-                Icon = new FileImageSource().File = "info.png"
+                Icon = "info.png"
             };
 
-            var docPage4 = new AboutPage();
-            aboutNavPage.PushAsync(docPage4);
+            var aboutPage = new AboutPage();
+            aboutNavPage.PushAsync(aboutPage);
 
             TabbedPage tabbedPage = new TabbedPage
             {
@@ -146,7 +146,7 @@ namespace Bodyweight
             };
 
             tabbedPage.Children.Add(workoutNavPage);
-            tabbedPage.Children.Add(excercisesNavPage);
+            tabbedPage.Children.Add(exercisesNavPage);
             tabbedPage.Children.Add(accountNavPage);
             tabbedPage.Children.Add(extraMaterialNavPage);
             tabbedPage.Children.Add(aboutNavPage);
