@@ -20,20 +20,18 @@ namespace Bodyweight
 			var section = new TableSection ();
 
 			section.Add (new MyTextCell { Text = "Get Started!", Command = new Command (() =>  Device.OpenUri (new Uri ("http://files.example/instruction_setup.pdf"))), TextColor = Color.Black, ShowDisclosure = true });
-			section.Add (new MyTextCell { Text = "Brochure", Command = new Command (() =>  BroshureLanguageSelection ()), TextColor = Color.Black, ShowDisclosure = true });
+			section.Add (new MyTextCell { Text = "Brochure", Command = new Command (() =>  BrochureLanguageSelection ()), TextColor = Color.Black, ShowDisclosure = true });
 			section.Add (new MyTextCell { Text = "The Story", Command = new Command (() => TheStorySelected ()), TextColor = Color.Black, ShowDisclosure = true });
 			section.Add (new MyTextCell { Text = "11 Good Reasons", Command = new Command (() => ElevenGoodReasons ()), TextColor = Color.Black, ShowDisclosure = true });
 			section.Add (new MyTextCell { Text = "How to create your own Workout", Command = new Command (() => Device.OpenUri (new Uri ("http://files.example/tutorial.pdf"))), TextColor = Color.Black, ShowDisclosure = true });
 			section.Add (new MyTextCell { Text = "Contact Us!", Command = new Command (t => NativeController.SendMail ("Hi Bodyweight!", "Hi Bodyweight!\nI was using your app and I have a question / a suggestion / a comment:\n")), TextColor = Color.Black, ShowDisclosure = true });
 			table.Add (section);
-			
-			var about = root;
 
 			Padding = 0;
 			this.BackgroundColor = Color.White;	
 
 			var stack = new StackLayout ();
-			stack.Children.Add (about);
+			stack.Children.Add (root);
 			
 			Content = stack;
 		}
@@ -63,13 +61,11 @@ namespace Bodyweight
 
 			scrollView.Content = stack;						
 
-			var content = scrollView;
-
 			var page = new ContentPage ();
 
 			page.Title = "Eleven Good Reasons";
 
-			page.Content = content;
+			page.Content = scrollView;
 			page.Padding = new Thickness (Device.OnPlatform (15, 16, 15), 0);
 			page.BackgroundColor = Color.White;
 
@@ -87,20 +83,18 @@ namespace Bodyweight
 
 			scrollView.Content = stack;						
 
-			var content = scrollView;
-
 			var page = new ContentPage ();
 
 			page.Title = "The Story";
 
-			page.Content = content;
+			page.Content = scrollView;
 			page.Padding = new Thickness (Device.OnPlatform (15, 16, 15), 0);
 			page.BackgroundColor = Color.White;
 
 			Navigation.PushAsync (page);
 		}
 
-		private void BroshureLanguageSelection()
+		private void BrochureLanguageSelection()
 		{
 			var root = new TableView {
 				Intent = TableIntent.Menu
@@ -114,13 +108,11 @@ namespace Bodyweight
 
 			table.Add (section);
 
-			var languageSelection = root;
-
 			var page = new ContentPage ();
 
 			page.Title = "Choose Language";
 			page.Content = new StackLayout { 
-				Children = { languageSelection },
+				Children = { root },
 			};
 			page.Padding = 0;
 			page.BackgroundColor = Color.White;

@@ -15,7 +15,7 @@ namespace Bodyweight
 
 			Title = "Log In";
 			emailInput = new ExtendedEntry { Placeholder = "Your email", Style = BodyweightStyles.Entry, HasBorder = false, XAlign=xalign, Keyboard = Keyboard.Email };
-			var passwordInput = new ExtendedEntry { Placeholder = "Your password", IsPassword = true, Style = (Style)BodyweightStyles.Entry, HasBorder = false, XAlign=xalign } ;
+			var passwordInput = new ExtendedEntry { Placeholder = "Your password", IsPassword = true, Style = BodyweightStyles.Entry, HasBorder = false, XAlign=xalign } ;
 			var padding = Device.OnPlatform (15, 16, 15);
 			var loginButton = new Button {
 				Text = "Log In",
