@@ -45,8 +45,7 @@ namespace Bodyweight
 								NativeController.ShowLoading("Updating...");
 
 								var storage = Resolver.Resolve<IWorkoutStorage>();
-								var updatedWorkout = await storage.GetAsync(_workout.ObjectId);
-								_workout = updatedWorkout;
+								_workout = await storage.GetAsync(_workout.ObjectId);
 								Title = _workout.Name;
 								OnAppearing();
 
@@ -110,7 +109,7 @@ namespace Bodyweight
 					}
 			};
 
-			var grid1 = new StackLayout()
+			var minutesLayout = new StackLayout()
 			{
 				Children = {
 					new Label { Text = Math.Ceiling(_workout.WorkoutLength.TotalMinutes).ToString(), HorizontalOptions = LayoutOptions.Center, Style=BodyweightStyles.ThinLargeFont },
@@ -119,7 +118,7 @@ namespace Bodyweight
 				HorizontalOptions = LayoutOptions.Center
 			};
 
-			var grid2 = new StackLayout()
+			var exercisesLayout = new StackLayout()
 			{
 				Children = {
 					new Label { Text = _workout.Exercises.Count.ToString(), HorizontalOptions = LayoutOptions.Center, Style=BodyweightStyles.ThinLargeFont },
@@ -184,8 +183,8 @@ namespace Bodyweight
 				Padding = new Thickness(Device.OnPlatform<int>(10, 16, 10), 8)
 			};
 
-			infoBox.Children.Add(grid1, 0, 1, 0, 1);
-			infoBox.Children.Add(grid2, 2, 3, 0, 1);
+			infoBox.Children.Add(minutesLayout, 0, 1, 0, 1);
+			infoBox.Children.Add(exercisesLayout, 2, 3, 0, 1);
 			infoBox.Children.Add(new AbsoluteLayout()
 				{
 					Children =
@@ -245,15 +244,13 @@ namespace Bodyweight
 				});
 			}
 
-			var exersicesTable = new TableView
+			return new TableView
 			{
 				Intent = TableIntent.Menu,
                 BackgroundColor = Color.White,
 				Root = { section },
 				HeightRequest = (section.Count() * Device.OnPlatform<int>(45, 50, 45) + 55)
 			};
-
-			return exersicesTable;
 		}
 	}
 }
