@@ -297,9 +297,7 @@ namespace Bodyweight
 				})
 			};
 
-			ScrollView scrollView;
-
-			scrollView = new ScrollView {
+			return new ScrollView {
 				Content = new StackLayout {
 					Children = {
 						descLabel,
@@ -313,9 +311,6 @@ namespace Bodyweight
 				},
 				BackgroundColor = Color.White
 			};
-
-			return scrollView;
-
 		}
 
 		async void CreateAccount(string email, string password) {

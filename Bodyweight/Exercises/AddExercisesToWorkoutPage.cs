@@ -11,9 +11,9 @@ namespace Bodyweight
 			get;
 			private set;
 		}
-		public ListGroup (string actionName)
+		public ListGroup (string name)
 		{
-			Name = actionName;
+			Name = name;
 		}
 	}
 

@@ -260,11 +260,8 @@ namespace Bodyweight
         }
         private void LoadExerciseImages(Exercise exercise)
         {
-            var primaryImageUrl = exercise.PrimaryImageUrl;
-            var endImageUrl = exercise.EndImageUrl;
-
-            PrimaryImageView.Source = primaryImageUrl;
-            EndImageView.Source = endImageUrl;
+            PrimaryImageView.Source = exercise.PrimaryImageUrl;
+            EndImageView.Source = exercise.EndImageUrl;
         }
         private void UpdateUI()
         {
@@ -276,7 +273,7 @@ namespace Bodyweight
 
             ExerciseProgressLabel.Text = (_currentExercise + 1) + " of " + _workout.Exercises.Count;
 
-            var progress = (float)(_currentExercise + 1) / (float)_workout.Exercises.Count;
+            var progress = (float)(_currentExercise + 1) / _workout.Exercises.Count;
             ProgressBar.ProgressTo(progress, 350, Easing.Linear);
         }
         private void LoadExercise(Exercise exercise)
@@ -299,7 +296,7 @@ namespace Bodyweight
             if (index < _workout.Exercises.Count - 1)
             {
                 var nextExercise = _workout.Exercises[index + 1];
-                NextExerciseLabel.Text = _workout.Exercises[index + 1].Name;
+                NextExerciseLabel.Text = nextExercise.Name;
                 _onFinish = new Action(() => { PauseAndLoadExercise(nextExercise); });
             }
             else
