@@ -36,29 +36,29 @@ namespace Bodyweight.Droid
 				var borderWidth = circleImage.BorderWidth * 2;
 				min -= borderWidth / 2;
 
-				var c = new Path();
+				var clipPath = new Path();
 
-				c.AddCircle(Width / 2, Height / 2, min, Path.Direction.Ccw);
+				clipPath.AddCircle(Width / 2, Height / 2, min, Path.Direction.Ccw);
 				canvas.Save();
-				canvas.ClipPath(c);
-				bool maybe = base.DrawChild(canvas, child, drawingTime);
+				canvas.ClipPath(clipPath);
+				bool result = base.DrawChild(canvas, child, drawingTime);
 
 				canvas.Restore();
 
-				var c1 = new Path();
-				c1.AddCircle(Width/2, Height/2, min, Path.Direction.Ccw);
+				var borderPath = new Path();
+				borderPath.AddCircle(Width/2, Height/2, min, Path.Direction.Ccw);
 				var paint = new Paint();
 				paint.AntiAlias = true;
 				paint.StrokeWidth = circleImage.BorderWidth*2;
 				paint.SetStyle(Paint.Style.Stroke);
 
 				paint.Color = circleImage.BorderColor.ToAndroid();
-				canvas.DrawPath(c1, paint);
+				canvas.DrawPath(borderPath, paint);
 
 				paint.Dispose();
-				c1.Dispose();
+				borderPath.Dispose();
 
-				return maybe;
+				return result;
 			} catch(Exception e) {
 				
 			}

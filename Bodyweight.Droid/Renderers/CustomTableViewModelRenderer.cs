@@ -22,11 +22,11 @@ namespace Bodyweight.Droid
             }
 
             var rowLayout = (LinearLayout)v;
-            var textLayout = (LinearLayout)((LinearLayout)((ViewGroup)rowLayout).GetChildAt(0)).GetChildAt(1);
-            var textView = (TextView)((ViewGroup)textLayout).GetChildAt(0);
+            var textLayout = (LinearLayout)((LinearLayout)rowLayout.GetChildAt(0)).GetChildAt(1);
+            var textView = (TextView)textLayout.GetChildAt(0);
             textView.SetTextColor(Color.FromHex("#444444").ToAndroid());
 
-            ((ViewGroup)rowLayout).GetChildAt(1).SetBackgroundColor(Color.FromHex ("#D7D7D7").ToAndroid());
+            rowLayout.GetChildAt(1).SetBackgroundColor(Color.FromHex ("#D7D7D7").ToAndroid());
 
             return v;
         }

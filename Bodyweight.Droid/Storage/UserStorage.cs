@@ -24,7 +24,7 @@ namespace Bodyweight.Droid
             if (Math.Max(bmp.Width, bmp.Height) > 1000)
             {
                 var original = bmp;
-                bmp = Bitmap.CreateScaledBitmap(bmp, (int)((float)bmp.Width / 2f), (int)((float)bmp.Height / 2f), false);
+                bmp = Bitmap.CreateScaledBitmap(bmp, (int)(bmp.Width / 2f), (int)(bmp.Height / 2f), false);
                 original.Recycle();
             }
 

@@ -10,8 +10,8 @@ namespace Bodyweight.Droid
     {
         public async Task RemoveAsync (string objectId)
         {
-			var wokoutToRemove = await GetParseObjectAsync(objectId);
-            await wokoutToRemove.DeleteAsync();
+			var workoutToRemove = await GetParseObjectAsync(objectId);
+            await workoutToRemove.DeleteAsync();
         }
 
         public async Task AddAsync(Workout workout) {
