@@ -153,7 +153,7 @@ namespace Bodyweight
 			};
 
 			profileLayout = new StackLayout {
-				BackgroundColor = Color.FromRgb(235, 105, 9),
+				BackgroundColor = BodyweightStyles.AppColor,
 				Padding = new Thickness(Device.OnPlatform (15, 16, 15), Device.OnPlatform (20, 32, 20)),
 				Children = { profileImageLayout, profileName, totalWorkoutsLabel }
 			};

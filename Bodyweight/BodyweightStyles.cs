@@ -4,7 +4,7 @@ namespace Bodyweight
 {
 	public static class BodyweightStyles
 	{
-		static readonly Color AppColor = Color.FromRgb (235, 105, 9);
+		public static readonly Color AppColor = Color.FromRgb (235, 105, 9);
 
 		public static readonly Style TitleLabel = new Style (typeof(Label)) {
 			Setters = {
